@@ -13,8 +13,6 @@ using FT;
 using FTWebControl;
 using FT.UI;
 using FT.Utilities;
-using FT.Exceptions;
-using FT.Logging;
 
 
 using FT.SessionManager;
@@ -332,7 +330,7 @@ public partial class MF_MasterPages_Transactions : BaseMaster
     public double GetRedeemUnits()
     {
         double dblTotalUnits = 0;
-
+        double.TryParse(this.lblCurrentUnitHolding.Text, out dblTotalUnits);
         return dblTotalUnits;
     }
 
