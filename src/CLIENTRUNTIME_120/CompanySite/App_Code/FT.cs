@@ -4,6 +4,8 @@ using System.Configuration;
 using System.Data;
 using System.Web;
 using System.Web.UI;
+using FT.GenericBL;
+using FT.SessionManager;
 
 namespace FT
 {
@@ -68,7 +70,7 @@ namespace FT.SessionManager
         /// <summary>The user's row of the Users master, or null when there is none</summary>
         public static DataRow GetUserRow(string strUserId)
         {
-            DataTable dtUser = FT.GenericBL.CacheManager.GetMFMasterRows(FT.GenericBL.CacheManager.iMaster.Users, "sUserId", strUserId);
+            DataTable dtUser = CacheManager.GetMFMasterRows(CacheManager.iMaster.Users, "sUserId", strUserId);
             return dtUser.Rows.Count > 0 ? dtUser.Rows[0] : null;
         }
     }
@@ -80,7 +82,7 @@ namespace FT.Utilities
     {
         public static string GetMsgCodeValue(string strMsgCode)
         {
-            return FT.GenericBL.CacheManager.GetMFMasterRows(FT.GenericBL.CacheManager.iMaster.Messages, "sMsgCode", strMsgCode).Rows[0]["sMsgValue"].ToString();
+            return CacheManager.GetMFMasterRows(CacheManager.iMaster.Messages, "sMsgCode", strMsgCode).Rows[0]["sMsgValue"].ToString();
         }
     }
 
@@ -104,7 +106,7 @@ namespace FT.GenericBL
         {
             get
             {
-                return FT.SessionManager.GetLoggedinUser.GetUserRow(FT.SessionManager.GetLoggedinUser.UserId)["nAdmin"].ToString() == "1";
+                return GetLoggedinUser.GetUserRow(GetLoggedinUser.UserId)["nAdmin"].ToString() == "1";
             }
         }
     }
@@ -138,7 +140,7 @@ namespace FT.GenericBL
             return dsMF.Tables[strMasterName];
         }
 
-        /// <summary>The rows of a master whose columns hold the values (column, value, column, value ...), as a new table</summary>
+        /// <summary>The rows of a master whose columns hold the values (column, value, ...), as a new table</summary>
         public static DataTable GetMFMasterRows(iMaster iMasterId, params string[] arrColumnValues)
         {
             List<string> lstFilter = new List<string>();

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
 using System.Web;
@@ -71,7 +70,6 @@ namespace FT.MutualFundBL
             return dsUserSchemeDetails;
         }
 
-        /// <summary>Table 0 the client's folio with the AMC, 2 the client</summary>
         public static DataSet GetUserAMCTransactionDetails(string strUserId, string strGroupId, string strAMCCode)
         {
             DataSet dsUserAMCTransactionDetails = new DataSet();
@@ -92,19 +90,14 @@ namespace FT.MutualFundBL
             return objTransactionDetails;
         }
 
-        /// <summary>Every exchange for an admin, else those not kept for admins; only the given exchange when a code is given</summary>
         public static DataTable GetAllowedExchange(DataTable dtExchange, string strExchangeCode, bool bAdminUser)
         {
-            List<string> lstFilter = new List<string>();
-            if (!bAdminUser)
-            {
-                lstFilter.Add("nAdminOnly = '0'");
-            }
+            string strFilter = bAdminUser ? string.Empty : "nAdminOnly = '0'";
             if (!string.IsNullOrEmpty(strExchangeCode))
             {
-                lstFilter.Add("nExchangeCode = '" + strExchangeCode + "'");
+                strFilter += (bAdminUser ? string.Empty : " AND ") + "nExchangeCode = '" + strExchangeCode + "'";
             }
-            return new DataView(dtExchange, string.Join(" AND ", lstFilter.ToArray()), string.Empty, DataViewRowState.CurrentRows).ToTable();
+            return new DataView(dtExchange, strFilter, string.Empty, DataViewRowState.CurrentRows).ToTable();
         }
 
         /// <summary>Adds the order, or updates the one TransactionSeqNo names, and writes MF.xml back</summary>
@@ -122,12 +115,7 @@ namespace FT.MutualFundBL
             DataRow drOrder;
             if (objTransactionDetails.TransactionSeqNo.Length == 0)
             {
-                int iSeqNo = 0;
-                foreach (DataRow drRow in dtOrders.Rows)
-                {
-                    iSeqNo = Math.Max(iSeqNo, Convert.ToInt32(drRow["TransactionSeqNo"]));
-                }
-                objTransactionDetails.TransactionSeqNo = (iSeqNo + 1).ToString();
+                objTransactionDetails.TransactionSeqNo = (dtOrders.Rows.Count + 1).ToString();
                 drOrder = dtOrders.Rows.Add();
             }
             else

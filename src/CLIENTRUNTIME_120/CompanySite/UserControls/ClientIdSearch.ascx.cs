@@ -11,11 +11,11 @@ namespace FTWebControl
         {
             get
             {
-                return this.txtClientId.Text.Trim();
+                return txtClientId.Text.Trim();
             }
             set
             {
-                this.txtClientId.Text = value;
+                txtClientId.Text = value;
             }
         }
 
@@ -23,11 +23,11 @@ namespace FTWebControl
         {
             get
             {
-                return this.ddlGroupId.SelectedValue;
+                return ddlGroupId.SelectedValue;
             }
             set
             {
-                this.ddlGroupId.SelectedValue = value;
+                ddlGroupId.SelectedValue = value;
             }
         }
 
@@ -35,8 +35,8 @@ namespace FTWebControl
         {
             set
             {
-                this.txtClientId.Enabled = value;
-                this.ddlGroupId.Enabled = value;
+                txtClientId.Enabled = value;
+                ddlGroupId.Enabled = value;
             }
         }
 
@@ -46,7 +46,7 @@ namespace FTWebControl
             {
                 if (value == "Y")
                 {
-                    this.txtClientId.Focus();
+                    txtClientId.Focus();
                 }
             }
         }
