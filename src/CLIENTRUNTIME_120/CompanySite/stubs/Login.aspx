@@ -1,5 +1,5 @@
-<%@ Page Language="C#" %>
 <%-- Stand-in for the broker's sign-in service: a user id of the Users data signs in, with no password. --%>
+<%@ Page Language="C#" %>
 <script runat="server">
     protected void btnSignIn_Click(object sender, EventArgs e)
     {
