@@ -60,12 +60,13 @@ public partial class MF_frmPlaceOrder : Page
     private void SetClientDetails(string strUserId, string strGroupId)
     {
         string strTransactionMode = ((int)(strTransactionSeqNo.Length > 0 ? TRANSACTIONMODE.Modify : TRANSACTIONMODE.New)).ToString();
+        TransactionDetails objTransactionDetails = GetTransactionDetails();
         DataSet dsUserSchemeDetails = MFManager.GetUserSchemeDetails(strUserId, strGroupId, strSchemeCode);
-        Master.SetUserSchemeDetails(dsUserSchemeDetails, strTransactionMode, GetTransactionDetails());
+        Master.SetUserSchemeDetails(dsUserSchemeDetails, strTransactionMode, objTransactionDetails);
         if (dsUserSchemeDetails.Tables[2].Rows.Count == 0)
         {
             string strAMCCode = dsUserSchemeDetails.Tables[6].Rows[0]["sAMCCode"].ToString();
-            Master.SetUserAMCTransactionDetails(strUserId, strGroupId, MFManager.GetUserAMCTransactionDetails(strUserId, strGroupId, strAMCCode), strTransactionMode, GetTransactionDetails());
+            Master.SetUserAMCTransactionDetails(strUserId, strGroupId, MFManager.GetUserAMCTransactionDetails(strUserId, strGroupId, strAMCCode), strTransactionMode, objTransactionDetails);
         }
     }
 
