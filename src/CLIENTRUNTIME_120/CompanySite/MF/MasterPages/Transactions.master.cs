@@ -278,13 +278,13 @@ public partial class MF_MasterPages_Transactions : BaseMaster
             else
             {
                 SetOrderDetails(strAllocationMode, strFolioNo);
+                this.lblFolioNo.Text = strFolioNo;
             } 
 
             if (dsUserSchemeDetails.Tables.Count> 5)
             {
                 SetUserUnitHoldings(dsUserSchemeDetails.Tables[4], dsUserSchemeDetails.Tables[5], strTransactionMode, objTransactionDetails);
             } 
-            this.lblFolioNo.Text = strFolioNo;
         }
     }
 
