@@ -149,7 +149,10 @@ namespace FT.GenericBL
                 lstFilter.Add(arrColumnValues[i] + " = '" + arrColumnValues[i + 1].Replace("'", "''") + "'");
             }
             DataTable dtMaster = GetMFMasterFromCache((int)iMasterId, iMasterId.ToString());
-            return new DataView(dtMaster, string.Join(" AND ", lstFilter.ToArray()), string.Empty, DataViewRowState.CurrentRows).ToTable(dtMaster.TableName);
+            lock (dtMaster)
+            {
+                return new DataView(dtMaster, string.Join(" AND ", lstFilter.ToArray()), string.Empty, DataViewRowState.CurrentRows).ToTable(dtMaster.TableName);
+            }
         }
     }
 }

@@ -112,22 +112,25 @@ namespace FT.MutualFundBL
             }
 
             DataTable dtOrders = CacheManager.GetMFMasterFromCache((int)CacheManager.iMaster.Orders, "Orders");
-            DataRow drOrder;
-            if (objTransactionDetails.TransactionSeqNo.Length == 0)
+            lock (dtOrders)
             {
-                objTransactionDetails.TransactionSeqNo = (dtOrders.Rows.Count + 1).ToString();
-                drOrder = dtOrders.Rows.Add();
+                DataRow drOrder;
+                if (objTransactionDetails.TransactionSeqNo.Length == 0)
+                {
+                    objTransactionDetails.TransactionSeqNo = (dtOrders.Rows.Count + 1).ToString();
+                    drOrder = dtOrders.Rows.Add();
+                }
+                else
+                {
+                    drOrder = dtOrders.Select("TransactionSeqNo = '" + objTransactionDetails.TransactionSeqNo + "'")[0];
+                }
+                foreach (PropertyInfo objProperty in typeof(TransactionDetails).GetProperties())
+                {
+                    drOrder[objProperty.Name] = objProperty.GetValue(objTransactionDetails, null);
+                }
+                drOrder["Status"] = strXPlazaStatus;
+                dtOrders.DataSet.WriteXml(HttpContext.Current.Server.MapPath(CacheManager.MFDataFile));
             }
-            else
-            {
-                drOrder = dtOrders.Select("TransactionSeqNo = '" + objTransactionDetails.TransactionSeqNo + "'")[0];
-            }
-            foreach (PropertyInfo objProperty in typeof(TransactionDetails).GetProperties())
-            {
-                drOrder[objProperty.Name] = objProperty.GetValue(objTransactionDetails, null);
-            }
-            drOrder["Status"] = strXPlazaStatus;
-            dtOrders.DataSet.WriteXml(HttpContext.Current.Server.MapPath(CacheManager.MFDataFile));
 
             objGenericResponse.Success = true;
             objGenericResponse.Message = "Order " + objTransactionDetails.TransactionSeqNo + " is placed.";
