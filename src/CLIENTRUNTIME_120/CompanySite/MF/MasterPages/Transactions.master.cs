@@ -475,9 +475,9 @@ public partial class MF_MasterPages_Transactions : BaseMaster
     ///  Param 2 :  bSuccess - true(If Success) / false(If Unseccessful)
     /// </summary>
     /// <param name="strMessage"></param>
-    public void SetErrorMessage(string strMessage, bool bsuccess)
+    public void SetErrorMessage(string strMessage, bool bSuccess)
     {
-        ScriptManager.RegisterClientScriptBlock(this.Page, this.GetType(), "Error", "showModalPopup('Place Order', '" + strMessage + "',window, false,'" + Convert.ToSByte(bsuccess) + "')", true);
+        ScriptManager.RegisterClientScriptBlock(this.Page, this.GetType(), "Error", "showModalPopup('Place Order', '" + strMessage + "',window, false,'" + Convert.ToSByte(bSuccess) + "')", true);
     }
 
     #endregion
