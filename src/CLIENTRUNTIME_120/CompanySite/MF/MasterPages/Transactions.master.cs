@@ -346,7 +346,7 @@ public partial class MF_MasterPages_Transactions : BaseMaster
             strTransactionSeqNo = objTransactionDetails.TransactionSeqNo;
         }
 
-        if (!(this.lblNAV.Text.Trim() == string.Empty))
+        if (this.lblNAV.Text.Trim() != string.Empty)
         {
             if (double.TryParse(this.lblNAV.Text.Substring(0, this.lblNAV.Text.IndexOf(" ")), out dblLatestNAV))
             {
@@ -452,7 +452,7 @@ public partial class MF_MasterPages_Transactions : BaseMaster
         objTransactionDetails.Price = dblPrice;
 
         objTransactionDetails.AllocationMode = ddlAllocationMode.SelectedValue.Trim();
-        if (!(ddlAllocationMode.SelectedValue == "D"))
+        if (ddlAllocationMode.SelectedValue != "D")
         {
             if (chkNewFolio.Checked)
             {
