@@ -407,14 +407,14 @@ public partial class MF_MasterPages_Transactions : BaseMaster
     /// <param name="lstMessages"></param>
     private string PrepareDisplayMessage(List<string> lstMessages)
     {
-        StringBuilder strDisplayMessage = new StringBuilder(); 
+        StringBuilder sbDisplayMessage = new StringBuilder(); 
 
         foreach (string strMessage in lstMessages)
         {
-            strDisplayMessage.Append("<br/><li>");
-            strDisplayMessage.Append(strMessage);     
+            sbDisplayMessage.Append("<br/><li>");
+            sbDisplayMessage.Append(strMessage);     
         }
-        return strDisplayMessage.ToString(); 
+        return sbDisplayMessage.ToString(); 
     }
     
     public GenericResponse SubmitTransaction(TransactionDetails objTransactionDetails, string strOEUIMode)
