@@ -419,7 +419,6 @@ public partial class MF_MasterPages_Transactions : BaseMaster
     
     public GenericResponse SubmitTransaction(TransactionDetails objTransactionDetails, string strOEUIMode)
     {
-        GenericResponse objGenericResponse = new GenericResponse(); 
         string strUserId = string.Empty;
         string strGroupId = string.Empty;
         string strAdminWAUserId = string.Empty;
@@ -465,8 +464,7 @@ public partial class MF_MasterPages_Transactions : BaseMaster
         }
         objTransactionDetails.ClientIPAddress = FT.Utility.GetClientIpAddress(this.Page);
         objTransactionDetails.ServerIPAddress = FT.Utility.GetWebServerIPAddress(); 
-        objGenericResponse = MFManager.SubmitTransaction(objTransactionDetails, ConfigManager.XPLAZA_STATUS);
-        return objGenericResponse;
+        return MFManager.SubmitTransaction(objTransactionDetails, ConfigManager.XPLAZA_STATUS);
     }
 
     /// <summary>
